@@ -1,0 +1,37 @@
+using UnityEngine;
+
+
+
+public class LanguageHandler : MonoBehaviour {
+	
+	private string languageString;
+	
+	private GameController gc;
+	
+	public Vector3 finalSize;
+	
+	
+	
+	void Awake() {
+		gc = GameObject.Find("/GameController").GetComponent<GameController>();
+	}
+	
+	public void Setup(string l) {
+		// The upper-cased name doubles as the grid sort key.
+		gameObject.name = l.ToUpper();
+		this.languageString = l;
+		
+		gameObject.GetComponent<UILabel>().text = l;
+	}
+	
+	public void ButtonPress() {
+		
+		if (Debug.isDebugBuild == true) {
+			Debug.Log("*** Changed language to: " + languageString.ToUpper());
+		}
+		
+		Localization.language = languageString;
+		// The language panel is refreshed so labels redraw in the new language.
+		gc.languagePanel.GetComponent<UIPanel>().Refresh();
+	}
+}

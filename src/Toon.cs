@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// Holds a song clip.
+/// </summary>
+public class Toon : MonoBehaviour {
+	public AudioClip toon;
+}
