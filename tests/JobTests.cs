@@ -26,12 +26,14 @@ public class JobTests : GameTest
 	{
 		Start();
 		Player.Click("PlayButton");
+		Assert.All(gc.panelTransitionHandler.transitionPops, bubble => Assert.True(bubble.gameObject.activeSelf));
 		Player.Wait(0.25f);
 		Assert.InRange(gc.mainMenuPanel.GetComponent<UIPanel>().alpha, 0.4f, 0.6f);
 		Player.BackKey();
 		Player.Wait(1f);
 		Assert.True(gc.levelSelectPanel.activeSelf);
 		Assert.False(gc.mainMenuPanel.activeSelf || gc.exitGamePanel.activeSelf || gc.panelTransitionHandler.gameObject.activeSelf);
+		Assert.All(gc.panelTransitionHandler.transitionPops, bubble => Assert.False(bubble.gameObject.activeSelf));
 		Player.BackKey();
 		Player.Wait(1.1f);
 		Assert.True(gc.mainMenuPanel.activeSelf);
@@ -126,6 +128,8 @@ public class JobTests : GameTest
 		Assert.Equal("60", gc.scoreLabel.text);
 		Assert.Equal("39", gc.popsRemainingLabels[0].text);
 		Assert.Equal(new[] { "+10", "+20", "+30" }, gc.pointsCache.FindAll(p => p.gameObject.activeSelf).ConvertAll(p => p.GetComponent<UILabel>().text));
+		Player.Wait(1f);
+		Assert.DoesNotContain(gc.pointsCache, p => p.gameObject.activeSelf);
 	}
 
 	[Fact]
@@ -155,6 +159,7 @@ public class JobTests : GameTest
 		Player.Wait(0.1f);
 		Clicks("QuitButton");
 		Assert.True(gc.levelSelectPanel.activeSelf);
+		Assert.False(gc.gamePanel.activeSelf || gc.panelTransitionHandler.gameObject.activeSelf);
 		Assert.Equal(1f, Time.timeScale);
 		Assert.Equal(GameController.GameStates.STOPPED, gc.GAME_STATE);
 		Assert.DoesNotContain(gc.popCache, p => p.gameObject.activeSelf);

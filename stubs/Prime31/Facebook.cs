@@ -21,10 +21,9 @@ public static class FacebookAndroid
 {
 	static int postCount;
 
-	// Host-facing: the last dialog shown (null before any) and how many were shown.
+	// Host-facing: the last dialog shown (null before any).
 	public static string lastDialogType { get; private set; }
 	public static Dictionary<string, string> lastDialogParameters { get; private set; }
-	public static int dialogCount { get { return postCount; } }
 
 	public static void init(bool printDebugLogs)
 	{

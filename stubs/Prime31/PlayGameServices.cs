@@ -88,7 +88,6 @@ public static class PlayGameServices
 	static readonly byte[] placeholderPng = Convert.FromBase64String("iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAYAAAAfFcSJAAAADUlEQVR4nGP4//8/AwAI/AL+p5qgoAAAAABJRU5ErkJggg==");
 
 	static bool signedIn;
-	static bool debugLog;
 	static readonly Dictionary<string, int> achievementSteps = new Dictionary<string, int>();
 	static readonly Dictionary<string, long> bestScores = new Dictionary<string, long>();
 	static readonly Dictionary<int, string> stateData = new Dictionary<int, string>();
@@ -96,11 +95,8 @@ public static class PlayGameServices
 
 	// Achievement id -> steps so far (1 for an achievement unlocked with unlockAchievement).
 	public static IReadOnlyDictionary<string, int> achievements { get { return achievementSteps; } }
-	// Leaderboard id -> best score submitted.
-	public static IReadOnlyDictionary<string, long> scores { get { return bestScores; } }
 	// Cloud copy per key, as updateCloudDataForKey left it.
 	public static IReadOnlyDictionary<int, string> cloudState { get { return cloudData; } }
-	public static bool debugLogEnabled { get { return debugLog; } }
 
 	static void log(string message)
 	{
@@ -109,7 +105,6 @@ public static class PlayGameServices
 
 	public static void enableDebugLog(bool shouldEnable)
 	{
-		debugLog = shouldEnable;
 		log("enableDebugLog(" + shouldEnable + ")");
 	}
 
@@ -270,7 +265,6 @@ public static class PlayGameServices
 	public static void reset()
 	{
 		signedIn = false;
-		debugLog = false;
 		achievementSteps.Clear();
 		bestScores.Clear();
 		stateData.Clear();
