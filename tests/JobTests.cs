@@ -89,7 +89,9 @@ public class JobTests : GameTest
 		Assert.Equal("2.4s", gc.timeLeftLabel.text);
 		Assert.Equal("0", gc.scoreLabel.text);
 		Assert.False(gc.popsRemainingLabels[0].gameObject.activeSelf);
+		Assert.True(AdMob.bannerShown);
 		WaitFor(() => gc.levelCompletedPanel.activeSelf);
+		Assert.False(AdMob.bannerShown);
 		Assert.True(sp.CurrentToonIsComplete());
 		Assert.DoesNotContain(gc.popCache, p => p.gameObject.activeSelf);
 	}

@@ -95,7 +95,7 @@ namespace UnityEngine
 		{
 			for (Type t = from.GetType(); t != null && t != typeof(Object); t = t.BaseType)
 				foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.DeclaredOnly))
-					if (!f.IsInitOnly && !f.IsNotSerialized && TryCopy(f.GetValue(from), map, out object value))
+					if (!f.IsInitOnly && TryCopy(f.GetValue(from), map, out object value))
 						f.SetValue(to, value);
 		}
 
@@ -154,7 +154,6 @@ namespace UnityEngine
 			EngineHost.objects.Add(this);
 		}
 
-		public GameObject gameObject { get { return this; } }
 		public bool activeSelf { get { return activeSelfValue; } }
 
 		public bool activeInHierarchy {
