@@ -251,7 +251,8 @@ namespace UnityEngine
 			Forget(this);
 		}
 
-		static void Forget(GameObject go)
+		// Marks the hierarchy destroyed and takes it out of the scene.
+		internal static void Forget(GameObject go)
 		{
 			go.destroyed = true;
 			foreach (Component c in go.components)

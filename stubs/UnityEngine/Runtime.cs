@@ -96,11 +96,8 @@ namespace UnityEngine
 		// Clears the scene, time, keys, scenes and preferences, for a new start in the same process.
 		public static void Reset()
 		{
-			foreach (GameObject g in objects) {
-				g.destroyed = true;
-				g.components.ForEach(c => c.destroyed = true);
-			}
-			objects.Clear();
+			foreach (GameObject g in objects.ToArray())
+				GameObject.Forget(g);
 			scenes.Clear();
 			loading.Clear();
 			keysDown.Clear();
