@@ -34,10 +34,11 @@ public static class Player
 			EngineHost.Step(FrameTime);
 	}
 
+	// A panel change covers the screen: a click during it reaches nothing.
 	public static bool Click(string name)
 	{
 		GameObject target = GameObject.Find(name);
-		if (target == null)
+		if (target == null || gc.panelTransitionHandler.gameObject.activeSelf)
 			return false;
 		target.SendMessage("OnClick");
 		return true;
@@ -122,14 +123,18 @@ public static class Player
 		string[] numbers = rest.Split(' ', StringSplitOptions.RemoveEmptyEntries);
 		switch (words.Length == 0 ? "" : words[0]) {
 			case "wait":
-				Wait(float.Parse(rest, CultureInfo.InvariantCulture));
+				if (!float.TryParse(rest, CultureInfo.InvariantCulture, out float seconds))
+					return false;
+				Wait(seconds);
 				return true;
 			case "click":
 				if (!Click(rest))
-					Console.WriteLine("no active object named " + rest);
+					Console.WriteLine("no active object named " + rest + ", or a panel change covers it");
 				return true;
 			case "tap":
-				if (!Tap(float.Parse(numbers[0], CultureInfo.InvariantCulture), float.Parse(numbers[1], CultureInfo.InvariantCulture)))
+				if (numbers.Length < 2 || !float.TryParse(numbers[0], CultureInfo.InvariantCulture, out float x) || !float.TryParse(numbers[1], CultureInfo.InvariantCulture, out float y))
+					return false;
+				if (!Tap(x, y))
 					Console.WriteLine("no bubble there");
 				return true;
 			case "key":

@@ -262,7 +262,7 @@ public class GameController : MonoBehaviour
             if((sp.CurrentToonIsComplete() && GetActivePops() <= 0) || levelPopsRemaining == 0)
             {
                 GAME_STATE = GameStates.FINISHED;
-                sp.StopSong();
+                StopGame();
                 ChangePanels(levelCompletedPanel.GetComponent<UIPanel>());
                 Debug.Log("*** GAME OVER");
             }
@@ -636,6 +636,8 @@ public class GameController : MonoBehaviour
 
     public void StopGame()
     {
+        StopCoroutine("_StartGame");
+        Destroy(GameObject.FindWithTag("Toon"));
         sp.StopSong();
         ClearCurrentPops();
     }

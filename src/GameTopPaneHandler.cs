@@ -57,7 +57,8 @@ public class GameTopPaneHandler : MonoBehaviour {
 	public void HandlePress() {
 		if (gc.gameMenuPanel.activeSelf == false) {
 			gc.gameMenuPanel.SetActive(true);
-			// Game time freezes here, and Update restores it after the fade-out.
+			// Game time freezes here; Update restores it after the fade-out, and Reset when a new
+			// game starts.
 			Time.timeScale = 0;
 			
 			gc.sp.PauseSong();
@@ -66,5 +67,6 @@ public class GameTopPaneHandler : MonoBehaviour {
 	
 	public void Reset() {
 		lerpTimer = 0;
+		Time.timeScale = 1;
 	}
 }

@@ -19,6 +19,8 @@ public class JobTests : GameTest
 		Player.Wait(2.1f);
 		Assert.Equal("Idioma", Label("LanguageChanger").text);
 		Assert.True(PlayGameServices.isSignedIn());
+		Assert.False(Player.Run("tap 1"));
+		Assert.False(Player.Run("wait x"));
 	}
 
 	[Fact]
@@ -26,6 +28,7 @@ public class JobTests : GameTest
 	{
 		Start();
 		Player.Click("PlayButton");
+		Assert.False(Player.Click("TutorialButton"));
 		Assert.All(gc.panelTransitionHandler.transitionPops, bubble => Assert.True(bubble.gameObject.activeSelf));
 		Player.Wait(0.25f);
 		Assert.InRange(gc.mainMenuPanel.GetComponent<UIPanel>().alpha, 0.4f, 0.6f);
@@ -110,6 +113,7 @@ public class JobTests : GameTest
 		Player.Wait(1.1f);
 		Assert.True(gc.levelCompletedPanel.activeSelf);
 		Assert.False(gc.sp.CurrentToonIsComplete());
+		Assert.DoesNotContain(gc.popCache, p => p.gameObject.activeSelf);
 	}
 
 	[Fact]
@@ -137,8 +141,19 @@ public class JobTests : GameTest
 	[Fact]
 	public void ThePauseMenuFreezesTimeAndTheSongResumesAfterItsFadeAndQuitsToLevelSelect()
 	{
+		// Quitting while the first song is analysed stops its loading, and the next level loads its own.
+		Saved(300);
 		Start();
-		Play(1);
+		Clicks("PlayButton", "1", "StartButton");
+		Player.Click("MenuButton");
+		Player.Wait(0.5f);
+		Clicks("QuitButton");
+		Player.Wait(2f);
+		Assert.Equal(GameController.GameStates.STOPPED, gc.GAME_STATE);
+		Assert.False(gc.sp.GetToonAudioSource().isPlaying);
+		Clicks("2", "StartButton");
+		WaitFor(() => gc.GAME_STATE == GameController.GameStates.ACTIVE);
+		Assert.Equal("2", gc.sp.analyzeClip.name);
 		AudioSource song = gc.sp.GetToonAudioSource();
 		Player.Wait(0.5f);
 		Player.Click("MenuButton");
@@ -268,6 +283,7 @@ public class JobTests : GameTest
 	[Fact]
 	public void SuspendingPausesPlayAndSchedulesAReminderThatResumingClears()
 	{
+		Song(1, 1f);
 		Start();
 		Play(1);
 		Player.Suspend(true);
@@ -281,6 +297,16 @@ public class JobTests : GameTest
 		Assert.Empty(EtceteraAndroid.scheduledNotifications);
 		Assert.Contains("TRIGGERING DATA SYNC...  FORCED", log.ToString());
 		Assert.Equal(0f, Time.timeScale);
+
+		// Suspended as the level ends: the next game starts all the same.
+		Player.Wait(0.5f);
+		Player.Click("ResumeButton");
+		WaitFor(() => gc.GAME_STATE != GameController.GameStates.ACTIVE);
+		Player.Suspend(true);
+		Player.Suspend(false);
+		Player.Wait(1.1f);
+		Clicks("BackButton", "1", "StartButton");
+		WaitFor(() => gc.GAME_STATE == GameController.GameStates.ACTIVE);
 	}
 
 	[Fact]
