@@ -150,8 +150,8 @@ public class GameController : MonoBehaviour
 
     private void EncodeScore(float value)
     {
-        // Casting to int drops the fraction; the division by one leaves the value unchanged.
-        _score[0] = (int)value / 1;
+        // Casting to int drops the fraction.
+        _score[0] = (int)value;
         // Stores the fraction as thousandths, e.g. 0.5 becomes 500.
         _score[1] = (value) % 1 * 1000;
         _score[2] = (_score[1] + HASH_CODES[0]) / 511f;
@@ -481,7 +481,7 @@ public class GameController : MonoBehaviour
         // The delay is in seconds: at least one day and less than four, since the int overload of
         // Random.Range excludes its upper bound.
         int delay = UnityEngine.Random.Range(86400, 86400 * 4);
-        EtceteraAndroid.scheduleNotification((long)delay, Localization.Get("Pop!"), Localization.Get("HaveYouPoppedAPopToday?"), Localization.Get("ComepopaPop!"), GameController.NOTIFICATION_ID_0.ToString(), GameController.NOTIFICATION_ID_0);
+        EtceteraAndroid.scheduleNotification(delay, Localization.Get("Pop!"), Localization.Get("HaveYouPoppedAPopToday?"), Localization.Get("ComepopaPop!"), GameController.NOTIFICATION_ID_0.ToString(), GameController.NOTIFICATION_ID_0);
         if(Debug.isDebugBuild)
             Debug.Log("*** Notification scheduled in " + delay +" seconds.");
     }
@@ -688,7 +688,7 @@ public class GameController : MonoBehaviour
 
         // Number of data points is the song length times the level's spawn rate. A 60 s song at 2
         // per second gives 120 points, spaced 0.5 s apart.
-        sp.analyzedToonSize = (int)((float)sp.analyzeClip.length * sp.analyzeSpeed);// Each time interval will have the same number of spawns, unlike spaces.
+        sp.analyzedToonSize = (int)(sp.analyzeClip.length * sp.analyzeSpeed);// Each time interval will have the same number of spawns, unlike spaces.
         if(Debug.isDebugBuild)
         Debug.Log("*** Assigned toon: " + sp.analyzeClip.name);
         /* Begin Analysis of song. */
@@ -696,13 +696,13 @@ public class GameController : MonoBehaviour
         sp.analyzeClip.GetData(analyzeSamples, 0);
         // Each point covers an equal slice of interleaved samples. For 2,646,000 samples over 120
         // points, each slice holds 22,050 samples.
-        int offset = (int)(analyzeSamples.Length / sp.analyzedToonSize);
+        int offset = analyzeSamples.Length / sp.analyzedToonSize;
 
         for(int i = 0; i < sp.analyzedToonSize; i++)
         {
-            float cumulativeSpeed = (((float)sp.analyzeClip.length * sp.analyzeClip.channels * sp.analyzeClip.samples) / Mathf.PI);
+            float cumulativeSpeed = ((sp.analyzeClip.length * sp.analyzeClip.channels * sp.analyzeClip.samples) / Mathf.PI);
 
-            for(int j = 0; j < (int)(offset); j++)
+            for(int j = 0; j < offset; j++)
             {
                 // cumulativeVal is never reset between points, so it keeps growing through the
                 // song and each point's values depend on all the samples before it.
@@ -720,7 +720,7 @@ public class GameController : MonoBehaviour
             sp.analyzedToon[i].PopColor = (PopColors)(int)(Mathf.Abs((cumulativeVal - 0.5f) - (int)(cumulativeVal - 0.5f)) / (1f / (int)PopColors.count));
             // Sin stays within -1 to 1, so Speed always lies between 1 and 3.
             sp.analyzedToon[i].Speed = 1  +  (Mathf.Sin(cumulativeSpeed) + 1f);
-            UpdatePleaseWait((int)((float)i / (float)sp.analyzedToonSize * 100f + 0.5f));
+            UpdatePleaseWait((int)((float)i / sp.analyzedToonSize * 100f + 0.5f));
             // Yields once every ten points, so the progress label updates and the frame does not
             // stall.
             if(i % 10 == 0)

@@ -168,7 +168,7 @@ public static class GameData {
 		
 		// Sums the four bytes and multiplies by 4. For 300 (bytes 44,1,0,0) that gives 45 << 2 =
 		// 180. Reordering scores does not change the total.
-		return (int)(tmpByte[0] + tmpByte[1] + tmpByte[2] + tmpByte[3]) << 2;
+		return (tmpByte[0] + tmpByte[1] + tmpByte[2] + tmpByte[3]) << 2;
 	}
 	
 	

@@ -47,7 +47,7 @@ public class PopHandler : MonoBehaviour {
 		circles[1].width = popSize;
 		circles[1].height = popSize;
 		// The hit circle is 87.5% of the drawn size, e.g. popSize 144 gives radius 63.
-		col.radius = (int)(((float)popSize*0.875f)/2f);
+		col.radius = (int)((popSize*0.875f)/2f);
 		circles[0].transform.Rotate(Vector3.forward * Random.Range(0f, 180f));
 		circles[1].transform.Rotate(Vector3.forward * -Random.Range(0f, 180f));
 	}
@@ -136,7 +136,7 @@ public class PopHandler : MonoBehaviour {
 	
 	float GetHalfScreenPlusHalfPop () {
 		// popSize / 2 is integer division.
-		return (((float)Screen.height * gc.uiRoot.pixelSizeAdjustment) / 2f) + (popSize / 2);
+		return ((Screen.height * gc.uiRoot.pixelSizeAdjustment) / 2f) + (popSize / 2);
 	}
 
 	//Setup

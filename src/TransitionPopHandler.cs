@@ -67,14 +67,14 @@ public class TransitionPopHandler : MonoBehaviour {
 	}
 	
 	float GetHalfScreenPlusHalfPop () {
-		return (((float)Screen.height * gc.uiRoot.pixelSizeAdjustment) / 2f) + (popSize / 2);
+		return ((Screen.height * gc.uiRoot.pixelSizeAdjustment) / 2f) + (popSize / 2);
 	}
 	
 	public void Setup (float _timeRemainingTillPop, GameController.PopColors _popColor) {
 		lastColor = _popColor;
 		timeRemainingTillPop = _timeRemainingTillPop;
 		// Integer Random.Range excludes its upper bound.
-		transform.localPosition = new Vector3((float)Random.Range(-(playfieldWidth/2), (playfieldWidth/2)), (float)Random.Range(-(playfieldHeight/2), (playfieldHeight/2)), 0);
+		transform.localPosition = new Vector3(Random.Range(-(playfieldWidth/2), (playfieldWidth/2)), Random.Range(-(playfieldHeight/2), (playfieldHeight/2)), 0);
 		Color popColor = gc.GetPopColor(_popColor, 1f);
 		Color ringPopColor = popColor;
 		circles[1].color = ringPopColor;
