@@ -711,7 +711,7 @@ public class GameController : MonoBehaviour
             }
 
             sp.analyzedToon[i].spawnTime = i * (1f / sp.analyzeSpeed);
-            sp.analyzedToon[i].Rising = analyzeSamples[i * offset]  > 0f ? true : false;
+            sp.analyzedToon[i].Rising = analyzeSamples[i * offset]  > 0f;
             // XFactor is the fractional part of the running total, from 0 up to but not including
             // 1.
             sp.analyzedToon[i].XFactor = cumulativeVal - (int)cumulativeVal;
@@ -831,8 +831,7 @@ public class GameController : MonoBehaviour
     /// </summary>
     public string GetIDFromContentURI(string content)
     {
-        string lead = content.Replace("content://com.google.android.gms.games.background/images/", string.Empty);
-        return lead;
+        return content.Replace("content://com.google.android.gms.games.background/images/", string.Empty);
     }
 
     /// <summary>

@@ -144,11 +144,9 @@ public class PopHandler : MonoBehaviour {
 		lastColor = _popColor;
 		Color popColor = gc.GetPopColor(_popColor, 1f);
 		// lastColor is kept so the pop effect matches the bubble.
-		Color halfPopColor = popColor;
-		Color ringPopColor = popColor;
-		circles[1].color = ringPopColor;
-		circles[0].color = ringPopColor;
-		line.color = halfPopColor;
+		circles[1].color = popColor;
+		circles[0].color = popColor;
+		line.color = popColor;
 		pop.color = popColor;
 	}
 	
@@ -157,11 +155,9 @@ public class PopHandler : MonoBehaviour {
 	/// </summary>
 	void SetColorWhite () {
 		Color popColor = Color.white;
-		Color halfPopColor = popColor;
-		Color ringPopColor = popColor;
-		circles[1].color = ringPopColor;
-		circles[0].color = ringPopColor;
-		line.color = halfPopColor;
+		circles[1].color = popColor;
+		circles[0].color = popColor;
+		line.color = popColor;
 		pop.color = popColor;
 	}
 	

@@ -76,9 +76,8 @@ public class TransitionPopHandler : MonoBehaviour {
 		// Integer Random.Range excludes its upper bound.
 		transform.localPosition = new Vector3(Random.Range(-(playfieldWidth/2), (playfieldWidth/2)), Random.Range(-(playfieldHeight/2), (playfieldHeight/2)), 0);
 		Color popColor = gc.GetPopColor(_popColor, 1f);
-		Color ringPopColor = popColor;
-		circles[1].color = ringPopColor;
-		circles[0].color = ringPopColor;
+		circles[1].color = popColor;
+		circles[0].color = popColor;
 		pop.color = popColor;
 	}
 }
