@@ -188,7 +188,7 @@ public static class GameData {
 		
 		// Per level the higher score wins, and the longer list supplies the tail. Merging [5,9]
 		// with [7] gives [7,9].
-		SaveData average = new SaveData();
+		SaveData merged = new SaveData();
 		
 		int sd1Length = sd1.levelScore.Count;
 		int sd2Length = sd2.levelScore.Count;
@@ -196,17 +196,17 @@ public static class GameData {
 		for (int i = 0; i < Mathf.Max(sd1Length, sd2Length); i++) {
 			
 			if (i + 1 <= sd1Length && i + 1 <= sd2Length) {
-				average.levelScore.Add(Mathf.Max(sd1.levelScore[i], sd2.levelScore[i]));
+				merged.levelScore.Add(Mathf.Max(sd1.levelScore[i], sd2.levelScore[i]));
 			}
 			else if (i + 1 <= sd1Length) {
-				average.levelScore.Add(sd1.levelScore[i]);
+				merged.levelScore.Add(sd1.levelScore[i]);
 			}
 			else if (i + 1 <= sd2Length) {
-				average.levelScore.Add(sd2.levelScore[i]);
+				merged.levelScore.Add(sd2.levelScore[i]);
 			}
 		}
 		
-		return average;
+		return merged;
 	}
     
 	/// <summary> Retrieves SaveData from cloud, merges with local data, saves locally 

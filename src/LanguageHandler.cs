@@ -16,12 +16,12 @@ public class LanguageHandler : MonoBehaviour {
 		gc = GameObject.Find("/GameController").GetComponent<GameController>();
 	}
 	
-	public void Setup(string l) {
+	public void Setup(string language) {
 		// The upper-cased name doubles as the grid sort key.
-		gameObject.name = l.ToUpper();
-		this.languageString = l;
+		gameObject.name = language.ToUpper();
+		this.languageString = language;
 		
-		gameObject.GetComponent<UILabel>().text = l;
+		gameObject.GetComponent<UILabel>().text = language;
 	}
 	
 	public void ButtonPress() {
