@@ -11,7 +11,6 @@ public class UIScrollView : MonoBehaviour {
 }
 
 public class UIGrid : MonoBehaviour {
-	public float cellWidth = 200f;
 	public float cellHeight = 200f;
 
 	// The active children, in ordinal name order, one under the other from the top.
